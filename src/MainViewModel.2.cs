@@ -32,7 +32,6 @@ using ProgressBar = System.Windows.Controls.ProgressBar;
 using QRCoder;
 using System.Drawing.Printing;
 using System.Security.Policy;
-using SkiaSharp.Extended.Svg;
 using SkiaSharp;
 
 namespace SelfUI.ViewModel
@@ -43,10 +42,10 @@ namespace SelfUI.ViewModel
         public ObservableCollection<string> Captureds = new ObservableCollection<string>();
 
 
-        private ServerRequestModel BralatorRequest { get; set; } = new ServerRequestModel();
+        private ServerRequestModel DecupeRequest { get; set; } = new ServerRequestModel();
 
         #region Server Api
-        private ServerResponseModel BralatorResponse { get; set; } = new ServerResponseModel();
+        private ServerResponseModel DecupeResponse { get; set; } = new ServerResponseModel();
 
         #endregion
 

@@ -1,5 +1,4 @@
 using Manager.HuginHandlers;
-using MethodDecorator.Fody.Interfaces;
 using Newtonsoft.Json;
 using SelfUI.Enums;
 using SelfUI.Handlers;
@@ -367,6 +366,8 @@ namespace SelfUI.ViewModel
         {
             try
             {
+                Player.Play(SOUND_TYPE.CLICK, "TR");
+                LanguageVisiable = Visibility.Visible;
             }
             catch (Exception ex)
             {
@@ -462,10 +463,9 @@ namespace SelfUI.ViewModel
                 if (Remain < 0)
                     Remain = 0;
 
-                // Completion compares Paid with the full Paper.Price, while Remain also subtracts
-                // Discount. For example, price 50, discount 10 and paid 40 gives Remain 0 but does
-                // not advance; paid 50 does.
-                if (Paid >= Paper.Price) //odeme bitti
+                // Completion compares Paid with the discounted price, as Remain does. For example,
+                // price 50, discount 10 and paid 40 gives Remain 0 and advances.
+                if (Paid >= Paper.Price - Discount) //odeme bitti
                 {
                     // The page change is queued on the UI dispatcher rather than run inline, so it
                     // happens on the UI thread whatever thread raised the event.

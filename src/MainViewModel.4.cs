@@ -182,7 +182,7 @@ namespace SelfUI.ViewModel
                         popup.ShowDialog();
                         IsRemainTimeEnable = true;
                         BlurRadius = 0;
-                        NextZennozaPage();
+                        NextBarcodePage();
                     }
                     else
                     {

@@ -746,6 +746,16 @@ namespace SelfUI.ViewModel
         [LogAspect]
         public void GeneratePrintBiometric()
         {
+            try
+            {
+                // The service's answer is the finished sheet; Print saves, shifts and prints it.
+                OrginalPrintImage = new Bitmap(ImageHandler.Base64ToImage(DecupeResponse.Base64Captured));
+                Print();
+            }
+            catch (Exception ex)
+            {
+                LogHandler.Log($"An error occurred in GeneratePrintBiometric: {ex.Message}", false);
+            }
         }
         #endregion
 
@@ -813,7 +823,7 @@ namespace SelfUI.ViewModel
         [LogAspect]
         public async Task UploadImageAsync()
         {
-           
+            await UploadImageAndGenerateQrCode();
         }
         #endregion
     }

@@ -1,11 +1,6 @@
-using AForge.Video;
-using AForge.Video.DirectShow;
-using AutoUpdaterDotNET;
-using MahApps.Metro.Controls;
 using Manager;
 using Manager.HuginHandlers;
 using Manager.PaparaQRHandlers;
-using MethodTimer;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NLog;
@@ -123,6 +118,16 @@ namespace SelfUI.ViewModel
                     Task.Delay(1000).Wait();
                 }
             });
+        }
+
+        private void ShowErrorCameraPopup()
+        {
+            BlurRadius = 10;
+            IsRemainTimeEnable = false;
+            ErrorPopup popup = new ErrorPopup("Kamera bağlantısı kurulamadı.", 5);
+            popup.ShowDialog();
+            BlurRadius = 0;
+            IsRemainTimeEnable = true;
         }
 
          public async Task MakeBiometricRequest(string json)

@@ -1,0 +1,7 @@
+namespace SelfUI.Models
+{
+    public class DocumentModel
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelfUI.Models
+{
+    public class LanguageModel
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using SelfUI.ViewModel;
+using System.Windows;
+
+namespace SelfUI.View
+{
+    public partial class BarcodeErrorPopup : Window
+    {
+        public BarcodeErrorPopup(string message)
+        {
+            InitializeComponent();
+            DataContext = MainViewModel.Instance;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using SelfUI.ViewModel;
+using System.Windows;
+
+namespace SelfUI.View
+{
+    public partial class ErrorPopup : Window
+    {
+        public ErrorPopup(string message, int seconds)
+        {
+            InitializeComponent();
+            DataContext = MainViewModel.Instance;
+        }
+    }
+}
