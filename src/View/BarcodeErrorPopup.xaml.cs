@@ -9,6 +9,12 @@ namespace SelfUI.View
         {
             InitializeComponent();
             DataContext = MainViewModel.Instance;
+            Message.Text = message;
+        }
+
+        private void Ok_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
         }
     }
 }

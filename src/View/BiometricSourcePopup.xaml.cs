@@ -1,3 +1,4 @@
+using SelfUI.Models;
 using SelfUI.ViewModel;
 using System.Windows;
 
@@ -9,6 +10,12 @@ namespace SelfUI.View
         {
             InitializeComponent();
             DataContext = MainViewModel.Instance;
+        }
+
+        private void Item_Click(object sender, RoutedEventArgs e)
+        {
+            MainViewModel.Instance.Source = (CountryModel)((FrameworkElement)sender).DataContext;
+            Close();
         }
     }
 }

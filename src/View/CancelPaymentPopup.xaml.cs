@@ -10,5 +10,15 @@ namespace SelfUI.View
             InitializeComponent();
             DataContext = MainViewModel.Instance;
         }
+
+        private void Yes_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+
+        private void No_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = false;
+        }
     }
 }

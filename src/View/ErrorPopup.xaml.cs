@@ -1,5 +1,7 @@
 using SelfUI.ViewModel;
+using System;
 using System.Windows;
+using System.Windows.Threading;
 
 namespace SelfUI.View
 {
@@ -9,6 +11,11 @@ namespace SelfUI.View
         {
             InitializeComponent();
             DataContext = MainViewModel.Instance;
+            Message.Text = message;
+            DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(seconds) };
+            timer.Tick += (s, e) => Close();
+            Closed += (s, e) => timer.Stop();
+            timer.Start();
         }
     }
 }

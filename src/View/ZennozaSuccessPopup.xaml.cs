@@ -1,5 +1,7 @@
 using SelfUI.ViewModel;
+using System;
 using System.Windows;
+using System.Windows.Threading;
 
 namespace SelfUI.View
 {
@@ -9,6 +11,15 @@ namespace SelfUI.View
         {
             InitializeComponent();
             DataContext = MainViewModel.Instance;
+            DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(5) };
+            timer.Tick += (s, e) => Close();
+            Closed += (s, e) => timer.Stop();
+            timer.Start();
+        }
+
+        private void Ok_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
         }
     }
 }
