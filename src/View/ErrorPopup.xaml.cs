@@ -1,7 +1,5 @@
 using SelfUI.ViewModel;
-using System;
 using System.Windows;
-using System.Windows.Threading;
 
 namespace SelfUI.View
 {
@@ -12,10 +10,7 @@ namespace SelfUI.View
             InitializeComponent();
             DataContext = MainViewModel.Instance;
             Message.Text = message;
-            DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(seconds) };
-            timer.Tick += (s, e) => Close();
-            Closed += (s, e) => timer.Stop();
-            timer.Start();
+            PopupTimer.CloseAfter(this, seconds);
         }
     }
 }

@@ -1,7 +1,5 @@
 using SelfUI.ViewModel;
-using System;
 using System.Windows;
-using System.Windows.Threading;
 
 namespace SelfUI.View
 {
@@ -11,10 +9,7 @@ namespace SelfUI.View
         {
             InitializeComponent();
             DataContext = MainViewModel.Instance;
-            DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(5) };
-            timer.Tick += (s, e) => Close();
-            Closed += (s, e) => timer.Stop();
-            timer.Start();
+            PopupTimer.CloseAfter(this, 5);
         }
 
         private void Ok_Click(object sender, RoutedEventArgs e)
