@@ -23,20 +23,17 @@ namespace Manager.CameraHandlers
     {
         public static CanonCameraHandler Instance { get; } = new CanonCameraHandler();
 
-        public Camera MainCamera { get; private set; }
+        // The camera is there from the start; Connect opens its session.
+        public Camera MainCamera { get; } = new Camera();
 
         #region Methods
-        public CameraHandlerResult Connect() => Run(() =>
-        {
-            if (MainCamera == null || !MainCamera.SessionOpen)
-                MainCamera = new Camera();
-        });
+        public CameraHandlerResult Connect() => Run(() => MainCamera.OpenSession());
 
-        public CameraHandlerResult Disconnect() => Run(() => MainCamera?.CloseSession());
+        public CameraHandlerResult Disconnect() => Run(() => MainCamera.CloseSession());
 
         public CameraHandlerResult StartLiveView() => Run(() => OpenCamera().StartLiveView());
 
-        public CameraHandlerResult StopLiveView() => Run(() => MainCamera?.StopLiveView());
+        public CameraHandlerResult StopLiveView() => Run(() => MainCamera.StopLiveView());
 
         public CameraHandlerResult TakePhoto() => Run(() => OpenCamera().TakePhoto());
 
@@ -76,7 +73,7 @@ namespace Manager.CameraHandlers
 
         private Camera OpenCamera()
         {
-            if (MainCamera == null || !MainCamera.SessionOpen)
+            if (!MainCamera.SessionOpen)
                 throw new InvalidOperationException("Kamera oturumu açık değil.");
             return MainCamera;
         }

@@ -37,7 +37,6 @@ namespace EOSDigital.API
 
         internal Camera()
         {
-            SessionOpen = true;
         }
 
         public bool SessionOpen { get; private set; }
@@ -47,6 +46,8 @@ namespace EOSDigital.API
         {
             File.WriteAllBytes(Path.Combine(directory, info.FileName), info.Data);
         }
+
+        internal void OpenSession() => SessionOpen = true;
 
         internal void CloseSession()
         {
