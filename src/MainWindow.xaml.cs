@@ -3,6 +3,7 @@ using SelfUI.ViewModel;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Navigation;
 using System.Windows.Threading;
 
 namespace SelfUI
@@ -31,9 +32,34 @@ namespace SelfUI
             if (viewModel.RemainTime > 0)
                 return;
 
-            if (!(viewModel.CurrentPage is MenuPage))
-                Task.Run(() => viewModel.StopDevices());
-            viewModel.CurrentPage = new MenuPage();
+            if (viewModel.CurrentPage is MenuPage)
+            {
+                viewModel.CurrentPage = new MenuPage();
+                return;
+            }
+
+            // The menu page clears the session, so the devices (the QR icon with them) and the
+            // lights are stopped first; the countdown waits meanwhile.
+            viewModel.IsRemainTimeEnable = false;
+            Task.Run(() =>
+            {
+                try
+                {
+                    viewModel.StopDevices();
+                    viewModel.CloseLight();
+                }
+                finally
+                {
+                    Dispatcher.BeginInvoke(new Action(() => viewModel.CurrentPage = new MenuPage()));
+                }
+            });
+        }
+
+        // Pages are navigated as objects; the journal would keep each one alive.
+        private void PageFrame_Navigated(object sender, NavigationEventArgs e)
+        {
+            while (PageFrame.CanGoBack)
+                PageFrame.RemoveBackEntry();
         }
     }
 }
