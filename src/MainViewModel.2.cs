@@ -443,6 +443,9 @@ namespace SelfUI.ViewModel
                     case PAYMENT_TYPES.IRAQ:
                         CurrentPage = new BarcodePage();
                         break;
+                    case PAYMENT_TYPES.ZENNOZA:
+                        CurrentPage = new ZennozaPage();
+                        break;
                 }
             }
             catch (Exception ex)

@@ -25,7 +25,8 @@ namespace SelfUI.Enums
         POS,
         QR,
         FLASK,
-        IRAQ
+        IRAQ,
+        ZENNOZA
     }
 
     public enum SOUND_TYPE
