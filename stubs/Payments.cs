@@ -4,6 +4,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using QRCoder;
 
@@ -20,7 +21,8 @@ namespace Manager.HuginHandlers
         public Exception Exception { get; set; }
     }
 
-    /// <summary>Card terminal stand-in: connects at once and answers every payment unpaid.</summary>
+    /// <summary>Card terminal stand-in: connects at once, waits for a card that never comes and
+    /// answers the payment unpaid; a cancel or disconnect during the wait ends it with no answer.</summary>
     public static class HuginHandler
     {
         #region Properties
@@ -30,6 +32,9 @@ namespace Manager.HuginHandlers
         public static event EventHandler EndOfDayCompleted;
         public static event EventHandler<HuginPaymentResult> PaymentCompleted;
         public static event EventHandler<ExceptionModel> ExceptionOccurred;
+
+        private static readonly TimeSpan CardWait = TimeSpan.FromSeconds(15);
+        private static CancellationTokenSource _cardWait;
         #endregion
 
         #region Methods
@@ -39,21 +44,27 @@ namespace Manager.HuginHandlers
             Raise(() => Connected?.Invoke(null, EventArgs.Empty));
         }
 
-        public static void Disconnect() => IsConnected = false;
+        public static void Disconnect() => Cancel();
 
-        public static void Cancel() => IsConnected = false;
+        public static void Cancel()
+        {
+            Interlocked.Exchange(ref _cardWait, null)?.Cancel();
+            IsConnected = false;
+        }
 
         public static void EndOfDay() => Raise(() => EndOfDayCompleted?.Invoke(null, EventArgs.Empty));
 
         public static void Payment(double amount)
         {
-            Raise(() => PaymentCompleted?.Invoke(null, new HuginPaymentResult
+            CancellationTokenSource cardWait = new CancellationTokenSource();
+            Interlocked.Exchange(ref _cardWait, cardWait)?.Cancel();
+            Task.Delay(CardWait, cardWait.Token).ContinueWith(_ => Raise(() => PaymentCompleted?.Invoke(null, new HuginPaymentResult
             {
                 IsSuccess = false,
-                PayResult = $"Ödeme alınmadı ({amount:0.00} TL): kart terminali yok, stand-in.",
+                PayResult = $"Ödeme alınmadı ({amount:0.00} TL): kart okutulmadı, stand-in.",
                 Date = DateTime.Now.ToString("dd.MM.yyyy"),
                 Time = DateTime.Now.ToString("HH:mm:ss")
-            }));
+            })), TaskContinuationOptions.OnlyOnRanToCompletion);
         }
 
         // A terminal reports on its own thread; a handler's exception goes to ExceptionOccurred.
