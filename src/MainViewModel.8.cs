@@ -11,6 +11,7 @@ using SelfUI.Handlers;
 using SelfUI.Models;
 using SelfUI.View;
 using System;
+using System.Configuration;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -229,7 +230,7 @@ namespace SelfUI.ViewModel
              {
                  using (var client = new HttpClient())
                  {
-                     var url = "https://api.photobooth.example/cinefoto/uploadImage";
+                     var url = ConfigurationManager.AppSettings["UploadAddress"] + "uploadImage";
                      var requestBody = new QRRequestModel
                      {
                          Base64Image = imageBase64,

@@ -3,6 +3,7 @@ using SelfUI.Enums;
 using SelfUI.Models;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
@@ -14,8 +15,8 @@ namespace SelfUI.Handlers
     public static class ImageHandler
     {
         #region Layouts
-        // Where UploadImageAndGenerateQrCode puts the prints; the file name follows.
-        private const string QRAddress = "https://api.photobooth.example/cinefoto/";
+        // Where UploadImageAndGenerateQrCode puts the prints (App.config); the file name follows.
+        private static readonly string QRAddress = ConfigurationManager.AppSettings["UploadAddress"];
 
         /// <summary>
         /// A card of Width x Height pixels at 300 dpi with Cols x Rows slots inside Margin, Gap

@@ -1,3 +1,4 @@
+using QRCoder;
 using SelfUI.Handlers;
 using SelfUI.Models;
 using System;
@@ -45,6 +46,15 @@ namespace SelfUI.Tests
                 bitmap.Save(path, ImageFormat.Png);
             }
             return path;
+        }
+
+        private static byte[] Png(Image image)
+        {
+            using (var stream = new MemoryStream())
+            {
+                image.Save(stream, ImageFormat.Png);
+                return stream.ToArray();
+            }
         }
 
         private ImageProcessRequest Request(int shots, MenuModel menu = null, bool preview = true)
@@ -97,7 +107,9 @@ namespace SelfUI.Tests
 
             var print = ImageHandler.Photoroll(Request(3, preview: false));
             Assert.True(print.Success);
-            Assert.NotNull(print.QR);
+            // The QR leads to the upload service (UploadAddress in App.config) + the print's name.
+            using (var data = new QRCodeGenerator().CreateQrCode("http://127.0.0.1:7001/print", QRCodeGenerator.ECCLevel.Q))
+                Assert.Equal(Png(new QRCode(data).GetGraphic(10)), Png(print.QR));
             using (var saved = Image.FromFile(Path.Combine(_dir, "print.jpg")))
                 Assert.Equal(new Size(1200, 1800), saved.Size);
             // The strip twice, side by side.
