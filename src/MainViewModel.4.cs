@@ -316,7 +316,8 @@ namespace SelfUI.ViewModel
             {
                 // The token is only passed to Task.Run, so cancelling stops the connect task only
                 // if it has not started yet. A running HuginHandler.Connect is not interrupted.
-                var cancellationTokenSource = new CancellationTokenSource();
+                // StopPos cancels it too, which also ends the watcher below.
+                var cancellationTokenSource = _cancellationTokenSourcePos = new CancellationTokenSource();
 
                 Task.Run(() =>
                 {
@@ -338,9 +339,9 @@ namespace SelfUI.ViewModel
                     // seconds after starting.
                     while (i <= 5)
                     {
-                        // The watcher stops as soon as the terminal reports a connection, and no
-                        // popup is shown.
-                        if (HuginHandler.IsConnected is true) return;
+                        // The watcher stops as soon as the terminal reports a connection or StopPos
+                        // runs, and no popup is shown.
+                        if (HuginHandler.IsConnected is true || cancellationTokenSource.IsCancellationRequested) return;
 
                         if (HuginHandler.IsConnected is false && i == 5)
                         {
@@ -389,6 +390,7 @@ namespace SelfUI.ViewModel
         {
             try
             {
+                _cancellationTokenSourcePos.Cancel();
                 HuginHandler.Cancel();
                 // Cancel and Disconnect are separated by a fixed 3-second pause, which blocks
                 // whichever thread calls StopPos.
@@ -425,14 +427,6 @@ namespace SelfUI.ViewModel
                     if (paparaPaymentResult.Success)
                     {
                         DatabaseHandler.AddQRLog(PaparaPaymentId, Device.Id, Menu, price);
-                        foreach (PaperModel paper in Menu.Papers)
-                        {
-                            if (paper.CampainDiscount != 0)
-                            {
-                                DatabaseHandler.AddOffer(Device.Id, Menu, Convert.ToInt32(price));
-                                break;
-                            }
-                        }
                         // The QR is shown by replacing the payment image path, and StopQR puts the
                         // default mobile icon back.
                         Payment.ImagePath = paparaPaymentResult.QR;
@@ -446,6 +440,16 @@ namespace SelfUI.ViewModel
                                 bool isActive = DatabaseHandler.CheckQR(PaparaPaymentId);
                                 if (isActive)
                                 {
+                                    // As with a card, the offer is recorded only once the payment
+                                    // is confirmed.
+                                    foreach (PaperModel paper in Menu.Papers)
+                                    {
+                                        if (paper.CampainDiscount != 0)
+                                        {
+                                            DatabaseHandler.AddOffer(Device.Id, Menu, Convert.ToInt32(price));
+                                            break;
+                                        }
+                                    }
                                     // Invoke is synchronous, so the loop breaks only after the
                                     // popup has closed and NextQRPage has run.
                                     Application.Current.Dispatcher.Invoke(new Action(() =>

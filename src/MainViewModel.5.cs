@@ -381,9 +381,11 @@ namespace SelfUI.ViewModel
                         {
                             LogHandler.Log(takePhotoResult.Message ?? "", false);
 
-                            // A failed shot ends the whole loop here. The remaining shots and the
-                            // reset after the loop are skipped.
-                            return;
+                            // A failed shot ends the whole loop here and skips the remaining shots.
+                            // The flash is hidden and capture enabled again for a new set.
+                            BoomVisiable = Visibility.Hidden;
+                            CaptureButtonEnable = true;
+                            break;
                         }
 
                         Task.Delay(1000).Wait();
@@ -487,7 +489,8 @@ namespace SelfUI.ViewModel
                         if (!takePhotoResult.Success)
                         {
                             LogHandler.Log(takePhotoResult.Message ?? "", false);
-                            return;
+                            CaptureButtonEnable = true;
+                            break;
                         }
 
                         CaptureTimeVisiable = Visibility.Hidden;

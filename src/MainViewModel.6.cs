@@ -38,7 +38,7 @@ namespace SelfUI.ViewModel
 
                     string fileName = Path.Combine(
                         captureFolder,
-                        $"photo_{DateTime.Now:yyyyMMddHHmmss}.jpg");
+                        $"photo_{DateTime.Now:yyyyMMddHHmmssfff}.jpg");
 
                     // Sharpening works on a copy, so the caller's frame is left as captured. The
                     // copy is disposed once the JPEG is written.
@@ -94,7 +94,15 @@ namespace SelfUI.ViewModel
                             }
                             else
                             {
-                                GeneratePreview();
+                                // A failed preview is logged; capture and print are still offered.
+                                try
+                                {
+                                    GeneratePreview();
+                                }
+                                catch (Exception ex)
+                                {
+                                    LogHandler.Log($"An error occurred in GeneratePreview: {ex.Message}", false);
+                                }
 
                                 CaptureButtonEnable = true;
                                 PrintVisiable = Visibility.Visible;
@@ -170,7 +178,15 @@ namespace SelfUI.ViewModel
                         }
                         else
                         {
-                            GeneratePreview();
+                            // A failed preview is logged; capture and print are still offered.
+                            try
+                            {
+                                GeneratePreview();
+                            }
+                            catch (Exception ex)
+                            {
+                                LogHandler.Log($"An error occurred in GeneratePreview: {ex.Message}", false);
+                            }
 
                             CaptureButtonEnable = true;
                             PrintVisiable = Visibility.Visible;

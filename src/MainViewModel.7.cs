@@ -657,7 +657,7 @@ namespace SelfUI.ViewModel
 
                     string jsonString = JsonConvert.SerializeObject(DecupeRequest);
                     // The request runs on a thread-pool task and this method returns at once. The
-                    // waiting indicator stays up until the local service answers.
+                    // waiting indicator stays up until the local service answers or fails.
                     Task.Run(async () =>
                     {
                         CaptureButtonEnable = false;
@@ -665,77 +665,89 @@ namespace SelfUI.ViewModel
                         PrintVisiable = Visibility.Hidden;
                         BiometricWaiting = Visibility.Visible;
 
-                        using (HttpClient client = new HttpClient())
+                        try
                         {
-                            StringContent jsonContent = new StringContent(jsonString, Encoding.UTF8, "application/json");
-                            // The background-removal service is expected on the local machine at
-                            // port 7000.
-                            string url = "http://127.0.0.1:7000/velvalin_biometric";
-                            HttpResponseMessage response = await client.PostAsync(url, jsonContent);
-
-                            Stream contentStream = await response.Content.ReadAsStreamAsync();
-                            using (StreamReader streamReader = new StreamReader(contentStream))
-                            using (JsonTextReader jsonReader = new JsonTextReader(streamReader))
+                            using (HttpClient client = new HttpClient())
                             {
-                                JsonSerializer serializer = new JsonSerializer();
-                                ServerResponseModel result = serializer.Deserialize<ServerResponseModel>(jsonReader);
+                                StringContent jsonContent = new StringContent(jsonString, Encoding.UTF8, "application/json");
+                                // The background-removal service is expected on the local machine at
+                                // port 7000.
+                                string url = "http://127.0.0.1:7000/velvalin_biometric";
+                                HttpResponseMessage response = await client.PostAsync(url, jsonContent);
 
-                                if (result.Status)
+                                Stream contentStream = await response.Content.ReadAsStreamAsync();
+                                using (StreamReader streamReader = new StreamReader(contentStream))
+                                using (JsonTextReader jsonReader = new JsonTextReader(streamReader))
                                 {
-                                    DecupeResponse = result;
-                                    // The returned image is re-encoded as PNG into memory so WPF
-                                    // can load it as a BitmapImage.
-                                    using (Bitmap img = new Bitmap(ImageHandler.Base64ToImage(DecupeResponse.Base64Captured)))
+                                    JsonSerializer serializer = new JsonSerializer();
+                                    ServerResponseModel result = serializer.Deserialize<ServerResponseModel>(jsonReader);
+
+                                    if (result.Status)
                                     {
-                                        using (MemoryStream ms = new MemoryStream())
+                                        DecupeResponse = result;
+                                        // The returned image is re-encoded as PNG into memory so WPF
+                                        // can load it as a BitmapImage.
+                                        using (Image decoded = ImageHandler.Base64ToImage(DecupeResponse.Base64Captured))
+                                        using (Bitmap img = new Bitmap(decoded))
                                         {
-                                            img.Save(ms, ImageFormat.Png);
-                                            ms.Position = 0;
+                                            using (MemoryStream ms = new MemoryStream())
+                                            {
+                                                img.Save(ms, ImageFormat.Png);
+                                                ms.Position = 0;
 
-                                            BitmapImage bitmapImage = new BitmapImage();
-                                            bitmapImage.BeginInit();
-                                            bitmapImage.StreamSource = ms;
-                                            // OnLoad decodes the whole stream during EndInit, so
-                                            // the MemoryStream can be disposed right after. Freeze
-                                            // lets this image, built on a pool thread, be used by
-                                            // the UI thread.
-                                            bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
-                                            bitmapImage.EndInit();
-                                            bitmapImage.Freeze();
+                                                BitmapImage bitmapImage = new BitmapImage();
+                                                bitmapImage.BeginInit();
+                                                bitmapImage.StreamSource = ms;
+                                                // OnLoad decodes the whole stream during EndInit, so
+                                                // the MemoryStream can be disposed right after. Freeze
+                                                // lets this image, built on a pool thread, be used by
+                                                // the UI thread.
+                                                bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                                                bitmapImage.EndInit();
+                                                bitmapImage.Freeze();
 
-                                            PreviewBiometric = bitmapImage;
+                                                PreviewBiometric = bitmapImage;
+                                            }
                                         }
+
+                                        CaptureButtonEnable = true;
+                                        BiometricPreviewVisiable = Visibility.Visible;
+                                        PrintVisiable = Visibility.Visible;
+                                        BiometricWaiting = Visibility.Hidden;
                                     }
-
-                                    CaptureButtonEnable = true;
-                                    BiometricPreviewVisiable = Visibility.Visible;
-                                    PrintVisiable = Visibility.Visible;
-                                    BiometricWaiting = Visibility.Hidden;
-                                }
-                                else
-                                {
-                                    // The popup is a WPF window, so it must be created and shown
-                                    // on the dispatcher thread. Invoke blocks this task until the
-                                    // popup closes.
-                                    Application.Current.Dispatcher.Invoke(() =>
+                                    else
                                     {
-                                        BlurRadius = 10;
-                                        IsRemainTimeEnable = false;
-                                        BiometricErrorPopup popup = new BiometricErrorPopup();
-                                        popup.ShowDialog();
-                                        BlurRadius = 0;
-                                        IsRemainTimeEnable = true;
-                                    });
+                                        // The popup is a WPF window, so it must be created and shown
+                                        // on the dispatcher thread. Invoke blocks this task until the
+                                        // popup closes.
+                                        Application.Current.Dispatcher.Invoke(() =>
+                                        {
+                                            BlurRadius = 10;
+                                            IsRemainTimeEnable = false;
+                                            BiometricErrorPopup popup = new BiometricErrorPopup();
+                                            popup.ShowDialog();
+                                            BlurRadius = 0;
+                                            IsRemainTimeEnable = true;
+                                        });
 
-                                    // On a failed result the preview is cleared and print stays
-                                    // hidden. Capture is re-enabled so a new photo can be taken.
-                                    PreviewBiometric = null;
-                                    CaptureButtonEnable = true;
-                                    BiometricPreviewVisiable = Visibility.Hidden;
-                                    PrintVisiable = Visibility.Hidden;
-                                    BiometricWaiting = Visibility.Hidden;
+                                        // On a failed result the preview is cleared and print stays
+                                        // hidden. Capture is re-enabled so a new photo can be taken.
+                                        PreviewBiometric = null;
+                                        CaptureButtonEnable = true;
+                                        BiometricPreviewVisiable = Visibility.Hidden;
+                                        PrintVisiable = Visibility.Hidden;
+                                        BiometricWaiting = Visibility.Hidden;
+                                    }
                                 }
                             }
+                        }
+                        catch (Exception ex)
+                        {
+                            // An unreachable service or an unreadable answer is logged, and a new
+                            // photo can be taken; preview and print stay hidden.
+                            LogHandler.Log($"An error occurred in GeneratePreviewBiometric: {ex.Message}", false);
+                            CaptureButtonEnable = true;
+                            BiometricWaiting = Visibility.Hidden;
                         }
                     });
                 }
@@ -749,7 +761,8 @@ namespace SelfUI.ViewModel
             try
             {
                 // The service's answer is the finished sheet; Print saves, shifts and prints it.
-                OrginalPrintImage = new Bitmap(ImageHandler.Base64ToImage(DecupeResponse.Base64Captured));
+                using (Image decoded = ImageHandler.Base64ToImage(DecupeResponse.Base64Captured))
+                    OrginalPrintImage = new Bitmap(decoded);
                 Print();
             }
             catch (Exception ex)

@@ -133,8 +133,8 @@ namespace SelfUI.ViewModel
 
          public async Task MakeBiometricRequest(string json)
          {
-             // Any exception ends the method with nothing logged, leaving the flags below with the
-             // values they had when it was thrown.
+             // Any exception is logged, and a new photo can be taken; preview and print stay
+             // hidden.
              try
              {
 
@@ -157,7 +157,8 @@ namespace SelfUI.ViewModel
                          if (decupeResponse.Status)
                          {
                              DecupeResponse = decupeResponse;
-                             using (var bitmap = new System.Drawing.Bitmap(ImageHandler.Base64ToImage(DecupeResponse.Base64Captured)))
+                             using (var decoded = ImageHandler.Base64ToImage(DecupeResponse.Base64Captured))
+                             using (var bitmap = new System.Drawing.Bitmap(decoded))
                              using (var streamPreview = new MemoryStream())
                              {
                                  bitmap.Save(streamPreview, System.Drawing.Imaging.ImageFormat.Png);
@@ -205,8 +206,11 @@ namespace SelfUI.ViewModel
                      }
                  }
              }
-             catch (Exception)
+             catch (Exception ex)
              {
+                 LogHandler.Log($"An error occurred in MakeBiometricRequest: {ex.Message}", false);
+                 CaptureButtonEnable = true;
+                 BiometricWaiting = Visibility.Hidden;
              }
          }
 

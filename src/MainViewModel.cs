@@ -21,6 +21,10 @@ namespace SelfUI.ViewModel {
         /// </summary>
         private CancellationTokenSource _cancellationTokenSourcePaparaQR = new CancellationTokenSource();
         /// <summary>
+        /// The latest StartPos's source; StopPos cancels it so that its watcher stays quiet.
+        /// </summary>
+        private CancellationTokenSource _cancellationTokenSourcePos = new CancellationTokenSource();
+        /// <summary>
         /// Every caller gets whatever _instance.Value holds, so all page state below is shared
         /// through that one object.
         /// </summary>
