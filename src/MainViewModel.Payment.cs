@@ -72,7 +72,7 @@ namespace SelfUI.ViewModel
                         // papers from adding duplicates.
                         if (paper.CampainDiscount != 0)
                         {
-                            DatabaseHandler.AddOffer(Device.Id, Menu, Convert.ToInt32((int)(Paper.Price - Discount)));
+                            DatabaseHandler.AddOffer(Device.Id, Menu, (int)(Paper.Price - Discount));
                             break;
                         }
                     }
@@ -205,10 +205,10 @@ namespace SelfUI.ViewModel
                     Barcode = DatabaseHandler.CheckBarcode((int)Menu.Type, Barcode.Barcode);
                     if (Barcode is not null)
                     {
-                        decimal discount = (decimal)Barcode.Discount;
+                        decimal discount = Barcode.Discount;
                         // The discount is a percentage of the price. For example, price 150 at 15
                         // percent gives 22.5, and the int cast keeps 22.
-                        decimal value = (decimal)Paper.Price * discount / 100;
+                        decimal value = Paper.Price * discount / 100;
                         Discount = (int)value;
                         // The amount already paid is subtracted as well, so the discount applies
                         // on top of partial payments.
@@ -423,7 +423,7 @@ namespace SelfUI.ViewModel
                     // The QR amount uses the same truncated price-minus-discount rule as card
                     // payments.
                     int price = Paper.Price - (int)Discount;
-                    PaparaQRResult paparaPaymentResult = await PaparaQRHandler.Payment((decimal)price, PaparaPaymentId, Menu.Name, (int)Device.Group);
+                    PaparaQRResult paparaPaymentResult = await PaparaQRHandler.Payment(price, PaparaPaymentId, Menu.Name, (int)Device.Group);
                     if (paparaPaymentResult.Success)
                     {
                         DatabaseHandler.AddQRLog(PaparaPaymentId, Device.Id, Menu, price);
@@ -446,7 +446,7 @@ namespace SelfUI.ViewModel
                                     {
                                         if (paper.CampainDiscount != 0)
                                         {
-                                            DatabaseHandler.AddOffer(Device.Id, Menu, Convert.ToInt32(price));
+                                            DatabaseHandler.AddOffer(Device.Id, Menu, price);
                                             break;
                                         }
                                     }

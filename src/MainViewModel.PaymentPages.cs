@@ -244,7 +244,7 @@ namespace SelfUI.ViewModel
                 // carousel.
                 if (Carousel == selectedMenu && selectedMenu!=null)
                 {
-                    Menu = Device.Menus.FirstOrDefault(f => (int)f.Type == (int)selectedMenu.Type);
+                    Menu = Device.Menus.FirstOrDefault(f => f.Type == selectedMenu.Type);
                     Paper = Menu.Papers.FirstOrDefault();
                     DiscountVisiable = Menu.Discount ? Visibility.Visible : Visibility.Hidden;
 
@@ -273,7 +273,7 @@ namespace SelfUI.ViewModel
                 {
                     // Papers are matched by Count, so two papers with the same Count cannot be
                     // told apart here.
-                    Paper = Menu.Papers.FirstOrDefault(f => (int)f.Count == (int)selectedPaper.Count);
+                    Paper = Menu.Papers.FirstOrDefault(f => f.Count == selectedPaper.Count);
 
                     // With a single payment method the payment page is skipped. This is why the
                     // Previous handlers return to MenuPage in that case.
@@ -303,7 +303,7 @@ namespace SelfUI.ViewModel
                 Player.Play(SOUND_TYPE.CLICK, "TR");
                 if (selectedPayment != null)
                 {
-                    Payment = Menu.Payments.FirstOrDefault(f => (int)f.Type == (int)selectedPayment.Type);
+                    Payment = Menu.Payments.FirstOrDefault(f => f.Type == selectedPayment.Type);
                     NextPaymentPage();
                 }
             }

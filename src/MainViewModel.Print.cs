@@ -401,7 +401,7 @@ namespace SelfUI.ViewModel
                                 case PRINTER_TYPES.KODAK:
                                     // Kodak shifts only horizontally. The image is drawn at y 0,
                                     // so the extra MarginY rows stay white at the bottom.
-                                    canvas.DrawImage(OrginalPrintImage, new Rectangle(extraX, (0), OrginalPrintImage.Width, OrginalPrintImage.Height));
+                                    canvas.DrawImage(OrginalPrintImage, new Rectangle(extraX, 0, OrginalPrintImage.Width, OrginalPrintImage.Height));
                                     break;
                             }
                         }
@@ -423,7 +423,7 @@ namespace SelfUI.ViewModel
                             EncoderParameters encoderParams = null;
                             System.Drawing.Imaging.Encoder encoder = System.Drawing.Imaging.Encoder.Quality;
                             encoderParams = new EncoderParameters(1);
-                            EncoderParameter encoderParam = new EncoderParameter(encoder, (100L));
+                            EncoderParameter encoderParam = new EncoderParameter(encoder, 100L);
                             encoderParams.Param[0] = encoderParam;
 
                             // Rotation happens after the margin shift, so Kodak margins apply in
@@ -516,7 +516,7 @@ namespace SelfUI.ViewModel
                                 // Copies are doubled only for the CARIBOU group with one of these
                                 // two barcode values. For example, a Paper.Count of 2 prints 4.
                                 if (Barcode != null && (Barcode.Barcode == "0000" || Barcode.Barcode == "*****") && Device.Group == GROUP_TYPES.CARIBOU)
-                                    count = (count * 2);
+                                    count = count * 2;
 
                                 DnpResult printResult = DnpHandler.Print(ShiftedPrintImagePath, count, isQR);
                                 // The next camera page is reached only when the print call
@@ -580,7 +580,7 @@ namespace SelfUI.ViewModel
                                 int count = Paper.Count;
 
                                 if (Barcode != null && (Barcode.Barcode == "0000" || Barcode.Barcode == "*****") && Device.Group == GROUP_TYPES.CARIBOU)
-                                    count = (count * 2);
+                                    count = count * 2;
 
                                 KodakResult printResult = KodakHandler.Print(ShiftedPrintImagePath, count, isQR);
                                 if (printResult.Success)

@@ -52,7 +52,7 @@ namespace SelfUI.ViewModel
                 {
                     if (item.CampainDiscount != 0)
                     {
-                        DatabaseHandler.AddOffer(Device.Id, Menu, Convert.ToInt32(discountedPrice));
+                        DatabaseHandler.AddOffer(Device.Id, Menu, discountedPrice);
                         break;
                     }
                 }
