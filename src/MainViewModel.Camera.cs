@@ -40,13 +40,11 @@ namespace SelfUI.ViewModel
 
             try
             {
-                var candidate = selectedTheme;
-
                 Player.Play(SOUND_TYPE.CLICK, "TR");
 
                 // Themes are matched by Preview, not by reference, so the passed-in item only has
                 // to carry the same Preview.
-                var themeToDelete = Menu.Themes.FirstOrDefault(f => f.Preview == candidate.Preview && f.IsSelected);
+                var themeToDelete = Menu.Themes.FirstOrDefault(f => f.Preview == selectedTheme.Preview && f.IsSelected);
 
                 if (themeToDelete != null)
                 {
@@ -66,7 +64,7 @@ namespace SelfUI.ViewModel
                     }
 
                     // Yeni öğe seçiliyor
-                    var themeToAdd = Menu.Themes.FirstOrDefault(f => f.Preview == candidate.Preview);
+                    var themeToAdd = Menu.Themes.FirstOrDefault(f => f.Preview == selectedTheme.Preview);
                     if (themeToAdd != null)
                     {
                         themeToAdd.IsSelected = true;
@@ -106,13 +104,11 @@ namespace SelfUI.ViewModel
         {
             try
             {
-                var candidate = selectedSticker;
-
                 Player.Play(SOUND_TYPE.CLICK, "TR");
 
                 // A second click on a selected sticker removes it. Stickers are matched by the
                 // Sticker value.
-                var deleteSticker = Menu.Stickers.FirstOrDefault(f => f.Sticker == candidate.Sticker && f.IsSelected);
+                var deleteSticker = Menu.Stickers.FirstOrDefault(f => f.Sticker == selectedSticker.Sticker && f.IsSelected);
                 if (deleteSticker != null)
                     deleteSticker.IsSelected = false;
                 else
@@ -124,7 +120,7 @@ namespace SelfUI.ViewModel
                     if (count >= 3 && Menu.Type == MENU_TYPES.PHOTOROLL || count >= 2 && Menu.Type == MENU_TYPES.POLACARD || count >= 3 && Menu.Type == MENU_TYPES.MOMO || count >= 3 && Menu.Type == MENU_TYPES.MINECRAFT || count >= 3 && Menu.Type == MENU_TYPES. CINEDATE || count >= 3 && Menu.Type == MENU_TYPES.RETROFILM || count >= 3 && Menu.Type == MENU_TYPES.LOVECARD || count >= 4 && Menu.Type == MENU_TYPES.POSTCARD || count >= 2 && Menu.Type == MENU_TYPES.BOOKMARK || count >= 2 && Menu.Type == MENU_TYPES.MAGAZINE || count >= 3 && Menu.Type == MENU_TYPES.OSCAR || count >= 3 && Menu.Type == MENU_TYPES.MAGIC_MOTHER || count >= 2 && Menu.Type == MENU_TYPES.CARIBOU_STYLE || count >= 3 && Menu.Type == MENU_TYPES.PHOTODATE)
                         return;
 
-                    var addSticker = Menu.Stickers.FirstOrDefault(f => f.Sticker == candidate.Sticker);
+                    var addSticker = Menu.Stickers.FirstOrDefault(f => f.Sticker == selectedSticker.Sticker);
                     if (addSticker != null)
                         addSticker.IsSelected = true;
                 }

@@ -91,7 +91,7 @@ namespace SelfUI.ViewModel
                         BlurRadius = 0;
                         IsRemainTimeEnable = true;
                         NextPosPage();
-                    }), Array.Empty<object>());
+                    }));
                 }
                 else
                 {
@@ -123,7 +123,7 @@ namespace SelfUI.ViewModel
                             {
                                 CurrentPage = new PaymentPage();
                             }
-                        }), Array.Empty<object>());
+                        }));
                     }
                 }
             }
@@ -241,7 +241,7 @@ namespace SelfUI.ViewModel
                         {
                             PreviousDiscountPage();
                         }
-                    }), Array.Empty<object>());
+                    }));
                 }
             }
             catch (Exception ex)
@@ -368,7 +368,7 @@ namespace SelfUI.ViewModel
                                     NextPaymentPage();
                                 }
                                 else CurrentPage = new PaymentPage();
-                            }), Array.Empty<object>());
+                            }));
                         }
 
                         i++;
@@ -606,7 +606,6 @@ namespace SelfUI.ViewModel
         [LogAspect]
         private void SelectPallete(PalleteModel selectedPalette)
         {
-            PalleteModel palleteModel = selectedPalette;
             try
             {
                 Player.Play(SOUND_TYPE.CLICK, "TR");
@@ -615,7 +614,7 @@ namespace SelfUI.ViewModel
 
                 // The menu's own palette is found by background, so the instance from the view
                 // need not be the same object. With duplicate backgrounds the first one wins.
-                PalleteModel palette = Menu.Pallets.FirstOrDefault(f => f.Background == palleteModel.Background);
+                PalleteModel palette = Menu.Pallets.FirstOrDefault(f => f.Background == selectedPalette.Background);
                 if (palette is not null)
                 {
                     palette.IsSelected = true;

@@ -66,9 +66,8 @@ namespace SelfUI.ViewModel
                 IsRemainTimeEnable = false;
                 BlurRadius = 10;
                 var popup = new CancelPaymentPopup();
-                var result = popup.ShowDialog();
 
-                if (result == true)
+                if (popup.ShowDialog() == true)
                 {
                     // The terminal is stopped before payment state is cleared. Remain goes back to
                     // the full price because Discount is reset too.
@@ -134,9 +133,8 @@ namespace SelfUI.ViewModel
                 IsRemainTimeEnable = false;
                 BlurRadius = 10;
                 var popup = new CancelPaymentPopup();
-                var result = popup.ShowDialog();
 
-                if (result == true)
+                if (popup.ShowDialog() == true)
                 {
                     StopQR();
                     Payment = null;

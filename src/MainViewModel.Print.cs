@@ -420,11 +420,8 @@ namespace SelfUI.ViewModel
 
                         if (jpegCodec != null)
                         {
-                            EncoderParameters encoderParams = null;
-                            System.Drawing.Imaging.Encoder encoder = System.Drawing.Imaging.Encoder.Quality;
-                            encoderParams = new EncoderParameters(1);
-                            EncoderParameter encoderParam = new EncoderParameter(encoder, 100L);
-                            encoderParams.Param[0] = encoderParam;
+                            EncoderParameters encoderParams = new EncoderParameters(1);
+                            encoderParams.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 100L);
 
                             // Rotation happens after the margin shift, so Kodak margins apply in
                             // the unrotated frame. A 1820x1210 canvas is saved as 1210x1820.
