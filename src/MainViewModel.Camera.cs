@@ -268,10 +268,10 @@ namespace SelfUI.ViewModel
             // when the stop succeeds.
             if (Device.Camera.Type == CAMERA_TYPES.CANON)
             {
-                var startLiveViewResult = CanonCameraHandler.Instance.StopLiveView();
-                if (!startLiveViewResult.Success)
+                var stopLiveViewResult = CanonCameraHandler.Instance.StopLiveView();
+                if (!stopLiveViewResult.Success)
                 {
-                    LogHandler.Log(startLiveViewResult.Message ?? "", false);
+                    LogHandler.Log(stopLiveViewResult.Message ?? "", false);
                     return;
                 }
                 LiveView = null;

@@ -115,7 +115,7 @@ namespace SelfUI.ViewModel
                 {
                     // Capture is re-enabled here so another shot can be taken after a failed save.
                     CaptureButtonEnable = true;
-                    LogHandler.Log("Error while handling photo in Instance_OnPhotoTaken: " + ex.Message, false);
+                    LogHandler.Log("Error while handling photo in Instance_OnSnapshot: " + ex.Message, false);
                 }
             }
         }
@@ -198,18 +198,18 @@ namespace SelfUI.ViewModel
             catch (Exception ex)
             {
                 // Error handling
-                LogHandler.Log("Error download photo from DeviceManager_PhotoCaptured: " + ex.Message, false);
+                LogHandler.Log("Error download photo from MainCamera_DownloadReady: " + ex.Message, false);
             }
         }
-        private void Instance_OnFpsUpdated(double obj)
+        private void Instance_OnFpsUpdated(double fps)
         {
             // double.ToString uses the current culture and full precision, so the decimal
             // separator follows the machine's locale.
-            Fps = "FPS: " + obj.ToString();
+            Fps = "FPS: " + fps.ToString();
         }
 
 
-        //RASPI EVENTS
+        //LIGHT EVENTS
         [LogAspect]
         public void OpenLight()
         {

@@ -500,7 +500,7 @@ namespace SelfUI.ViewModel
 
         #endregion
 
-        #region About Passphoto
+        #region About Camera Selections
         /// <summary>
         /// The active tab gets the pink underline and is raised by 10 pixels through a negative top
         /// margin. The other two tabs are reset, and the same pattern repeats in ShowTheme and
@@ -565,7 +565,7 @@ namespace SelfUI.ViewModel
             }
             catch (Exception ex)
             {
-                LogHandler.Log($"An error occurred in SelectPallete: {ex.Message}", false);
+                LogHandler.Log($"An error occurred in ShowLiveViewTheme: {ex.Message}", false);
             }
         }
 

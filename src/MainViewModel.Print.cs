@@ -42,7 +42,7 @@ namespace SelfUI.ViewModel
         private static readonly Lazy<MainViewModel> _instance = new Lazy<MainViewModel>(() => new MainViewModel());
         #endregion
         #region Command Tanımları (Tasarım)
-        private void Payment_Pos()
+        private void Payment_Cash()
         {
             NextCashPage();
         }
@@ -221,7 +221,7 @@ namespace SelfUI.ViewModel
             CaptureTimeVisiable = Visibility.Hidden;
         }
 
-        private void Camera_PHOTOBOX_Start()
+        private void Camera_Logitech_Start()
         {
             int count = 0;
             switch (Menu.Type)
@@ -485,10 +485,10 @@ namespace SelfUI.ViewModel
                                 while (remaincount == 0 && retryCount < 3)
                                 {
                                     retryCount++;
-                                    DnpResult statusResult1 = DnpHandler.Check();
-                                    if (statusResult1.Success)
+                                    DnpResult recheckResult = DnpHandler.Check();
+                                    if (recheckResult.Success)
                                     {
-                                        remaincount = statusResult1.Count;
+                                        remaincount = recheckResult.Count;
                                     }
                                     else
                                     {
@@ -555,10 +555,10 @@ namespace SelfUI.ViewModel
                                 while (remaincount == 0 && retryCount < 3)
                                 {
                                     retryCount++;
-                                    KodakResult resultStatus1 = KodakHandler.Check();
-                                    if (resultStatus1.Success)
+                                    KodakResult recheckResult = KodakHandler.Check();
+                                    if (recheckResult.Success)
                                     {
-                                        remaincount = resultStatus1.Count;
+                                        remaincount = recheckResult.Count;
                                     }
                                     else
                                     {

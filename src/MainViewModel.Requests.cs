@@ -33,7 +33,7 @@ namespace SelfUI.ViewModel
     public partial class MainViewModel : ViewModelBase
     {
 
-        private async Task RunAppAsync(CancellationToken cancellationToken)
+        private async Task RunQRPaymentAsync(CancellationToken cancellationToken)
         {
             // A new id per run ties the payment request, the QR log and the status checks
             // together.
