@@ -321,7 +321,6 @@ namespace SelfUI.ViewModel
                 {
                     Device.Language = selectLanguage;
                     LanguageVisiable = Visibility.Hidden;
-                    LanguageVisiable = Visibility.Hidden;
                 }
             }
             catch (Exception ex)

@@ -96,15 +96,6 @@ namespace SelfUI.ViewModel {
                         Menu.Themes = Menu.Themes.OrderBy(x => random_themes.Next()).ToList();
                     }
 
-                    if (Menu.Type != MENU_TYPES.MINECRAFT && Menu.Type != MENU_TYPES.MOMO) {
-                        Random random_pallets = new Random();
-                        Menu.Pallets = Menu.Pallets.OrderBy(x => random_pallets.Next()).ToList();
-                    }
-                    if (Menu.Type != MENU_TYPES.MINECRAFT && Menu.Type != MENU_TYPES.MOMO) {
-                        Random random_themes = new Random();
-                        Menu.Themes = Menu.Themes.OrderBy(x => random_themes.Next()).ToList();
-                    }
-
                     // Stickers are shuffled for every menu type, MOMO and MINECRAFT included.
                     Random random_stickers = new Random();
                     Menu.Stickers = Menu.Stickers.OrderBy(x => random_stickers.Next()).ToList();
@@ -381,12 +372,6 @@ namespace SelfUI.ViewModel {
                 if (Source != null && Destination == null && Document == null) {
                     BioMouseCursor1 = Visibility.Visible;
                     BioMouseCursor2 = Visibility.Hidden;
-                }
-
-                if (Source != null && Destination != null && Document != null) {
-                    BioMouseCursor1 = Visibility.Hidden;
-                    BioMouseCursor2 = Visibility.Hidden;
-                    BioContinueVisiable = Visibility.Visible;
                 }
 
                 OnPropertyChanged("Document");
